@@ -1,6 +1,5 @@
 using System;
 using Tao.OpenGl;
-using Talnetec.Dynamics;
 
 using Math = System.Math;
 

@@ -1,5 +1,4 @@
 using System;
-using Glue;
 using Tao.OpenGl;
 
 namespace Talnetec.Effects {

@@ -1,6 +1,5 @@
 using System;
 using Talnetec.Effects;
-using Talnetec.Effects.Graphics;
 using Tao.OpenGl;
 
 namespace Talnetec.Effects

@@ -30,7 +30,7 @@ namespace Talnetec
 			pos %= BufferLines;
 		}
 
-		public static void WriteLine(string output)
+		public static void WriteLine(object output)
 		{
 			System.Console.WriteLine(output);
 		}

@@ -42,23 +42,23 @@ namespace Talnetec
 		//********************Generating Commands
 		private void mul()
 		{
-			// The left operand is already on the IL stack, so emitting the right term and then Mul
-			// evaluates a*b/c as (a*b)/c.
+			// The left operand is already on the IL stack, so emitting the right factor and then
+			// Mul evaluates a/b*c as (a/b)*c.
 			match('*');
-			term();
+			factor();
 			myIL.Emit(OpCodes.Mul);
 		}
 
 		private void mod()
 		{
 			match('%');
-			term();
+			factor();
 			myIL.Emit(OpCodes.Rem);
 		}
 		private void div()
 		{
 			match('/');
-			term();
+			factor();
 			myIL.Emit(OpCodes.Div);
 		}
 

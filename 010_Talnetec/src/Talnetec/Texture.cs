@@ -11,7 +11,7 @@ namespace Talnetec
 	/// A openGl Texture
 	/// </summary>
 	[Serializable()]
-	public class Texture : IDeserializationCallback
+	public partial class Texture : IDeserializationCallback
 	{
 
 		[Serializable]
@@ -90,15 +90,31 @@ namespace Talnetec
 		public 	 void Bind(){
 			Gl.glBindTexture(Gl.GL_TEXTURE_2D,this.Id);
 		}
+		/// <summary>
+		/// The leading fields of SDL's SDL_Surface and SDL_PixelFormat. Tao's own structs are packed
+		/// for 4-byte pointers, so they misread the fields on a 64-bit machine.
+		/// </summary>
+		private struct Surface{
+			public uint flags;
+			public IntPtr format;
+			public int w;
+			public int h;
+			public ushort pitch;
+			public IntPtr pixels;
+		}
+		private struct PixelFormat{
+			public IntPtr palette;
+			public byte BitsPerPixel;
+		}
 		public void LoadSdl(string filename)
 		{
 			IntPtr surface=SdlImage.IMG_Load(filename);
 			if (surface == IntPtr.Zero)
 				throw new Exception("error loading image :" + filename);
-			Sdl.SDL_Surface s=(Sdl.SDL_Surface)Marshal.PtrToStructure(surface,typeof(Sdl.SDL_Surface));
+			Surface s=(Surface)Marshal.PtrToStructure(surface,typeof(Surface));
 			Console.WriteLine("H = "+s.h);
 			int Mode=0;
-			Sdl.SDL_PixelFormat form=(Sdl.SDL_PixelFormat)Marshal.PtrToStructure(s.format,typeof(Sdl.SDL_PixelFormat));
+			PixelFormat form=(PixelFormat)Marshal.PtrToStructure(s.format,typeof(PixelFormat));
 			switch(form.BitsPerPixel){
 				case 32:
 					Mode=Gl.GL_RGBA;
@@ -129,6 +145,7 @@ namespace Talnetec
 			
 		}
 		public  void Load(string filename){
+			Filename=filename;
 			LoadSdl(filename);
 		}
 		public void Destroy(){

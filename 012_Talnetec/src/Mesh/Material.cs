@@ -1,0 +1,10 @@
+using System;
+
+namespace Talnetec.Mesh
+{
+	[Serializable]
+	public class Material
+	{
+		public Texture DiffuseMap;
+	}
+}

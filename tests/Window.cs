@@ -1,0 +1,49 @@
+using System.Drawing;
+using System.IO;
+using Tao.OpenGl;
+using Tao.Sdl;
+using Xunit;
+
+// One SDL window serves every test: they must not draw at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Talnetec.Tests
+{
+	/// <summary>
+	/// Opens the SDL OpenGL window on the calling thread, writes test images and reads pixels.
+	/// </summary>
+	public static class Window
+	{
+		public static void Open(int width, int height)
+		{
+			Sdl.SDL_Init(Sdl.SDL_INIT_VIDEO);
+			Sdl.SDL_SetVideoMode(width, height, 0, Sdl.SDL_OPENGL);
+		}
+
+		/// <summary>
+		/// Writes a PNG whose left half is one colour and right half another.
+		/// </summary>
+		public static string Image(string name, Color left, Color right)
+		{
+			string path = Path.Combine(Path.GetTempPath(), "talnetec-" + name + ".png");
+			using (Bitmap b = new Bitmap(8, 8))
+			{
+				for (int y = 0; y < 8; y++)
+					for (int x = 0; x < 8; x++)
+						b.SetPixel(x, y, x < 4 ? left : right);
+				b.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+			}
+			return path;
+		}
+
+		/// <summary>
+		/// The RGBA colour of the pixel x, y of the window, counted from the bottom left.
+		/// </summary>
+		public static byte[] Pixel(int x, int y)
+		{
+			byte[] rgba = new byte[4];
+			Gl.glReadPixels(x, y, 1, 1, Gl.GL_RGBA, Gl.GL_UNSIGNED_BYTE, rgba);
+			return rgba;
+		}
+	}
+}
