@@ -22,7 +22,7 @@ namespace Talnetec.Tests
 		[Fact]
 		public void KeyOneSwitchesConsolesAndIsDebounced()
 		{
-			Window.Open(64, 64);
+			Demo.OpenWindow(64, 64);
 			ConsoleManager manager = new ConsoleManager();
 			manager["demo"].Write("loaded");
 			manager.KeyDelay = 0;

@@ -10,7 +10,7 @@ namespace Talnetec.Tests
 		[Fact]
 		public void ImageFileBecomesGlTexture()
 		{
-			Window.Open(64, 64);
+			Demo.OpenWindow(64, 64);
 			Texture t = TextureManager.GetTexture(Window.Image("texture", Color.Red, Color.Blue));
 			t.Bind();
 			int width, height;
@@ -34,7 +34,7 @@ namespace Talnetec.Tests
 		[Fact]
 		public void RemovedAndDestroyedTexturesAreDeleted()
 		{
-			Window.Open(64, 64);
+			Demo.OpenWindow(64, 64);
 			Texture removed = TextureManager.GetTexture();
 			Texture kept = TextureManager.GetTexture();
 			TextureManager.RemoveTexture(removed);

@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.IO;
 using Tao.OpenGl;
-using Tao.Sdl;
 using Xunit;
 
 // One SDL window serves every test: they must not draw at the same time.
@@ -10,14 +9,21 @@ using Xunit;
 namespace Talnetec.Tests
 {
 	/// <summary>
-	/// Opens the SDL OpenGL window on the calling thread, writes test images and reads pixels.
+	/// Loads scripts through the player, writes test images and reads pixels.
 	/// </summary>
 	public static class Window
 	{
-		public static void Open(int width, int height)
+		/// <summary>
+		/// Opens the window and loads a script of the given elements through the player.
+		/// </summary>
+		public static Demo Play(int size, string elements)
 		{
-			Sdl.SDL_Init(Sdl.SDL_INIT_VIDEO);
-			Sdl.SDL_SetVideoMode(width, height, 0, Sdl.SDL_OPENGL);
+			Demo.OpenWindow(size, size);
+			string path = Path.Combine(Path.GetTempPath(), "talnetec-script.xml");
+			File.WriteAllText(path, "<Demo>" + elements + "</Demo>");
+			Demo demo = new Demo();
+			demo.Load(path);
+			return demo;
 		}
 
 		/// <summary>

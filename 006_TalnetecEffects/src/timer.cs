@@ -28,7 +28,7 @@ namespace Talnetec.Effects
 		{
 			// Ticks are 100 ns units, so multiplying by 1e-7 gives seconds: 50,000,000 ticks
 			// becomes 5.0.
-			parameters["timer"] = checked(time.Ticks - DateTime.Now.Ticks) * 1e-7;
+			parameters["timer"] = checked(DateTime.Now.Ticks - time.Ticks) * 1e-7;
 			return parameters;
 		}
 		

@@ -14,7 +14,7 @@ namespace Talnetec
 	{
 		private const int Columns = 80;
 		private const int Rows = 50;
-		private const int Cell = 32;
+		private const int Cell = 16;
 		private Texture glyphs;
 
 		public FontBitmapped()
@@ -23,15 +23,17 @@ namespace Talnetec
 			using (Bitmap b = new Bitmap(16 * Cell, 8 * Cell, PixelFormat.Format32bppArgb))
 			{
 				using (Graphics g = Graphics.FromImage(b))
-				using (Font font = new Font(FontFamily.GenericMonospace, Cell * 0.6f, GraphicsUnit.Pixel))
+				using (Font font = new Font(FontFamily.GenericMonospace, Cell * 0.8f, FontStyle.Bold, GraphicsUnit.Pixel))
 				using (StringFormat format = new StringFormat())
 				{
 					format.Alignment = StringAlignment.Center;
 					format.LineAlignment = StringAlignment.Center;
 					g.Clear(Color.Transparent);
+					// A monospace glyph is about half as wide as high: stretched to fill its cell.
+					g.ScaleTransform(2, 1);
 					for (int c = 32; c < 127; c++)
 					{
-						RectangleF cell = new RectangleF((c % 16) * Cell, (c / 16 - 2) * Cell, Cell, Cell);
+						RectangleF cell = new RectangleF((c % 16) * Cell / 2f, (c / 16 - 2) * Cell, Cell / 2f, Cell);
 						g.DrawString(((char)c).ToString(), font, Brushes.White, cell, format);
 					}
 				}
@@ -57,6 +59,7 @@ namespace Talnetec
 			Gl.glMatrixMode(Gl.GL_MODELVIEW);
 			Gl.glPushMatrix();
 			Gl.glLoadIdentity();
+			Gl.glPushAttrib(Gl.GL_ENABLE_BIT | Gl.GL_COLOR_BUFFER_BIT | Gl.GL_TEXTURE_BIT);
 			Gl.glEnable(Gl.GL_TEXTURE_2D);
 			Gl.glEnable(Gl.GL_BLEND);
 			Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
@@ -81,6 +84,7 @@ namespace Talnetec
 				Gl.glVertex2d(x + i, y);
 			}
 			Gl.glEnd();
+			Gl.glPopAttrib();
 			Gl.glPopMatrix();
 			Gl.glMatrixMode(Gl.GL_PROJECTION);
 			Gl.glPopMatrix();
