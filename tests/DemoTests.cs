@@ -11,13 +11,13 @@ namespace Talnetec.Tests
 		[Fact]
 		public void PlaysScriptOfEffectsUnderTheConsole()
 		{
-			Demo demo = Window.Play(64, "<Texture name='green' filename='" + Window.Image("green", Color.Lime, Color.Lime) + "'/>"
-				+ "<Effect type='Kaleido'><Parameter name='texture' value='green'/><Parameter name='Facetten' value='6'/></Effect>"
-				+ "<Effect type='Layer'><Parameter name='texture' value='green'/><Parameter name='alpha' value='(2-1)*1'/></Effect>");
+			Demo demo = Window.Play(64, Window.Texture(Color.Lime, Color.Lime)
+				+ "<Effect type='Kaleido'><Parameter name='texture' value='t'/><Parameter name='Facetten' value='6'/></Effect>"
+				+ "<Effect type='Layer'><Parameter name='texture' value='t'/><Parameter name='alpha' value='(2-1)*1'/></Effect>");
 			Kaleido kaleido = (Kaleido)demo.Effects[0];
 			Layer layer = (Layer)demo.Effects[1];
 			Assert.Equal(6, kaleido.Facetten.Value);
-			Assert.Same(demo.Textures.Get("green"), layer.texture.Value);
+			Assert.Same(demo.Textures.Get("t"), layer.texture.Value);
 			Assert.Equal(1.0, ((Parser)layer.alpha.Value).Calculate());
 
 			demo.DrawFrame();

@@ -43,6 +43,14 @@ namespace Talnetec.Tests
 		}
 
 		/// <summary>
+		/// A script's texture element named t, made from such a PNG.
+		/// </summary>
+		public static string Texture(Color left, Color right)
+		{
+			return "<Texture name='t' filename='" + Image("t", left, right) + "'/>";
+		}
+
+		/// <summary>
 		/// The RGBA colour of the pixel x, y of the window, counted from the bottom left.
 		/// </summary>
 		public static byte[] Pixel(int x, int y)

@@ -40,6 +40,7 @@ namespace Talnetec
 			Gl.glPushMatrix();
 			Gl.glLoadIdentity();
 			Gl.glEnable(Gl.GL_BLEND);
+			Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
 			Gl.glColor4d(0, 0, 0, 0.5);
 			Gl.glRectd(-1, 0, 1, 1);
 			Gl.glPopMatrix();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Serialization;
 using Talnetec.Math3d;
 using Tao.OpenGl;
 
@@ -11,7 +10,7 @@ namespace Talnetec.Mesh
 	/// display list.
 	/// </summary>
 	[Serializable]
-	public class Mesh : IDeserializationCallback
+	public class Mesh
 	{
 		public List<Vertex> Vertices;
 		public List<List<TextureCoordinate>> Textures;
@@ -26,14 +25,6 @@ namespace Talnetec.Mesh
 			Vertices = new List<Vertex>();
 			Textures = new List<List<TextureCoordinate>>();
 			Faces = new List<Face>();
-		}
-
-		/// <summary>
-		/// The display list id is not serialized, so it is compiled again.
-		/// </summary>
-		public void OnDeserialization(object sender)
-		{
-			MakeDisplayList();
 		}
 
 		public void MakeDisplayList()
@@ -68,8 +59,14 @@ namespace Talnetec.Mesh
 			Gl.glEndList();
 		}
 
+		/// <summary>
+		/// The display list id is not serialized: after BinaryFormatter reads a mesh, the list is
+		/// made again here, once its materials' textures are loaded again.
+		/// </summary>
 		public void Draw()
 		{
+			if (displayList == 0)
+				MakeDisplayList();
 			Gl.glCallList(displayList);
 		}
 	}
