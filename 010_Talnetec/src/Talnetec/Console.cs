@@ -32,6 +32,9 @@ namespace Talnetec
 
 		public static void WriteLine(object output)
 		{
+			// Finalizers run at exit may call this after stdout itself has been finalized.
+			if (Environment.HasShutdownStarted)
+				return;
 			System.Console.WriteLine(output);
 		}
 
