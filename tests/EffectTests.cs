@@ -81,11 +81,14 @@ namespace Talnetec.Tests
 		[Fact]
 		public void BlurKeepsColoursAndBlendsEdges()
 		{
-			string blurThenLayer = "<Effect type='Blur'><Parameter name='texture' value='t'/><Parameter name='lengthX' value='128'/>"
-				+ "<Parameter name='lengthY' value='256'/></Effect><Effect type='Layer'><Parameter name='texture' value='t'/><Parameter name='alpha' value='1'/></Effect>";
-			draw(Window.Texture(Color.Lime, Color.Lime), blurThenLayer);
-			Assert.Equal(Green, Window.Pixel(32, 16));
+			// At the default lengths one frame moves each pixel only 1/256 toward its neighbours,
+			// which rounds away inside the lower half.
+			string layer = "<Effect type='Layer'><Parameter name='texture' value='t'/><Parameter name='alpha' value='1'/></Effect>";
+			draw(Window.Texture(Color.Red, Color.Blue, true), "<Effect type='Blur'><Parameter name='texture' value='t'/></Effect>" + layer);
+			Assert.Equal(new byte[] { 0, 0, 255, 255 }, Window.Pixel(32, 16));
 
+			string blurThenLayer = "<Effect type='Blur'><Parameter name='texture' value='t'/><Parameter name='lengthX' value='128'/>"
+				+ "<Parameter name='lengthY' value='0'/></Effect>" + layer;
 			Demo demo = draw(Window.Texture(Color.Red, Color.Blue), blurThenLayer);
 			demo.Textures.Get("t").Bind();
 			byte[] texels = new byte[8 * 8 * 4];

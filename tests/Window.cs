@@ -27,16 +27,17 @@ namespace Talnetec.Tests
 		}
 
 		/// <summary>
-		/// Writes a PNG whose left half is one colour and right half another.
+		/// Writes a PNG whose left half is one colour and right half another, or, with upperLower,
+		/// whose upper half is the first colour and lower half the second.
 		/// </summary>
-		public static string Image(string name, Color left, Color right)
+		public static string Image(string name, Color left, Color right, bool upperLower = false)
 		{
 			string path = Path.Combine(Path.GetTempPath(), "talnetec-" + name + ".png");
 			using (Bitmap b = new Bitmap(8, 8))
 			{
 				for (int y = 0; y < 8; y++)
 					for (int x = 0; x < 8; x++)
-						b.SetPixel(x, y, x < 4 ? left : right);
+						b.SetPixel(x, y, (upperLower ? y : x) < 4 ? left : right);
 				b.Save(path, System.Drawing.Imaging.ImageFormat.Png);
 			}
 			return path;
@@ -45,9 +46,9 @@ namespace Talnetec.Tests
 		/// <summary>
 		/// A script's texture element named t, made from such a PNG.
 		/// </summary>
-		public static string Texture(Color left, Color right)
+		public static string Texture(Color left, Color right, bool upperLower = false)
 		{
-			return "<Texture name='t' filename='" + Image("t", left, right) + "'/>";
+			return "<Texture name='t' filename='" + Image("t", left, right, upperLower) + "'/>";
 		}
 
 		/// <summary>

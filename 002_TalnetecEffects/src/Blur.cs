@@ -72,13 +72,14 @@ namespace Talnetec.Effects
 
                     // Each lane moves from this pixel toward the left pixel by a1/256. A value of
                     // 0 keeps the pixel and 256 takes the neighbour, so a1 = 128 gives the
-                    // midpoint.
-                    uint t = (uint)(((a - I) * a1 >> 8) + I) & 0x00ff00ff;
-                    uint u = (uint)(((b - J) * a1 >> 8) + J) & 0x00ff00ff;
+                    // midpoint. Adding half a step (0x80) to each lane rounds to the nearest value,
+                    // so that the in-place blend does not darken the picture a step every frame.
+                    uint t = (uint)(((a - I) * a1 + 0x00800080 >> 8) + I) & 0x00ff00ff;
+                    uint u = (uint)(((b - J) * a1 + 0x00800080 >> 8) + J) & 0x00ff00ff;
 
                     // The left-blended value is then blended toward the pixel above by kw/256.
-                    uint o = (uint)(((t - i) * kw >> 8) + i) & 0x00ff00ff;
-					uint p = (uint)(((u - j) * kw >> 8) + j) & 0x00ff00ff;
+                    uint o = (uint)(((i - t) * kw + 0x00800080 >> 8) + t) & 0x00ff00ff;
+					uint p = (uint)(((j - u) * kw + 0x00800080 >> 8) + u) & 0x00ff00ff;
 
 					// Writing in place means the left neighbour is already blended, so the blur
 					// smears along each row.
