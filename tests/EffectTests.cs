@@ -45,6 +45,11 @@ namespace Talnetec.Tests
 				blue += p[2] > p[0] ? 1 : 0;
 			}
 			Assert.True(red > 0 && blue > 0, red + " red and " + blue + " blue samples");
+
+			// Kaleido's own ortho must not stay on the matrix that LayerBlur draws with.
+			draw(Window.Texture(Color.Red, Color.Blue), "<Effect type='Kaleido'><Parameter name='texture' value='t'/><Parameter name='Facetten' value='8'/>"
+				+ "<Parameter name='alpha' value='0'/></Effect><Effect type='LayerBlur'><Parameter name='texture' value='t'/></Effect>");
+			Assert.True(Window.Pixel(6, 16)[0] > 200 && Window.Pixel(6, 16)[2] < 50, "red left of the LayerBlur");
 		}
 
 		[Fact]
@@ -98,16 +103,26 @@ namespace Talnetec.Tests
 			Assert.InRange(texels[edge + 2], 100, 155);
 			Assert.Equal(255, texels[edge + 3]);
 			Assert.Equal(new byte[] { 255, 0, 0, 255 }, new ArraySegment<byte>(texels, (4 * 8 + 2) * 4, 4));
+
+			// A texture larger than 512x512 gets a larger read-back buffer.
+			Gl.glTexImage2D(Gl.GL_TEXTURE_2D, 0, Gl.GL_RGBA, 1024, 1024, 0, Gl.GL_RGBA, Gl.GL_UNSIGNED_BYTE, IntPtr.Zero);
+			demo.DrawFrame();
 		}
 
 		[Fact]
-		public void BlobCoversTheMiddleOnly()
+		public void BlobIsShadedInTheMiddleOnly()
 		{
+			// The blob's shaders flatten it and colour it red, so in the first frame it shows as a
+			// red band just below the middle; the Layer drawn after it keeps its texture.
 			draw(Window.Texture(Color.Lime, Color.Lime), "<Effect type='Blob_pixelshaded'><Parameter name='texture' value='t'/>"
-				+ "<Parameter name='amplitude' value='0.5'/></Effect>");
-			Assert.InRange(Window.Pixel(32, 26)[1], 100, 255);
+				+ "<Parameter name='amplitude' value='0.5'/></Effect><Effect type='Layer'><Parameter name='texture' value='t'/>"
+				+ "<Parameter name='x' value='0.75'/><Parameter name='y' value='-0.75'/><Parameter name='width' value='0.2'/>"
+				+ "<Parameter name='height' value='0.2'/><Parameter name='alpha' value='1'/></Effect>");
+			byte[] middle = Window.Pixel(20, 28);
+			Assert.Equal(255, middle[0]);
+			Assert.InRange(middle[1], 20, 30);
 			Assert.Equal(Black, Window.Pixel(4, 4));
-			Assert.Equal(Black, Window.Pixel(60, 4));
+			Assert.Equal(Green, Window.Pixel(56, 8));
 		}
 	}
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
+using System.Globalization;
+using System.Threading;
 using Talnetec.Math3d;
+using Tao.OpenGl;
 using Xunit;
 
 namespace Talnetec.Tests
@@ -15,6 +18,17 @@ namespace Talnetec.Tests
 			p.SetVar(1, 7);
 			p.SetVar(2, 4);
 			Assert.Equal((-3 + 7.0) * 4 % 5 - Math.Sin(0.5) / Math.Cos(4) + 0.5 * 2, p.Calculate(), 9);
+
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(1.5, new Parser("1.5").Calculate());
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
@@ -46,6 +60,11 @@ namespace Talnetec.Tests
 			Assert.Equal("x:10 y:10 z:10", path.Position(3.0).ToString());
 			Assert.Equal("x:0 y:0 z:0", path.Position(-1.0).ToString());
 			Assert.Equal(0, path.Roll(0.7));
+			path.AddRoll(0);
+			path.AddRoll(10);
+			path.AddRoll(20);
+			Assert.Equal(10, path.Roll(0.5), 9);
+			Assert.Equal(20, path.Roll(1.0), 9);
 		}
 
 		[Fact]
@@ -56,7 +75,7 @@ namespace Talnetec.Tests
 			cam.MoveForward(2);
 			cam.StrafeRight(1);
 			cam.MoveUpward(3);
-			Assert.Equal("x:1 y:-2 z:3", cam.Position.ToString());
+			Assert.Equal("x:1 y:2 z:3", cam.Position.ToString());
 		}
 
 		[Fact]
@@ -65,14 +84,19 @@ namespace Talnetec.Tests
 			Matrix m = new Matrix();
 			m.Projection(1, 100, Math.PI / 2, Math.PI / 2);
 			double l = 100.0 / 99;
-			double[] projection = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, l, -l, 0, 0, 1, 0 };
+			double[] projection = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, l, 1, 0, 0, -l, 0 };
 			for (int i = 0; i < 16; i++)
 				Assert.Equal(projection[i], m[i], 9);
 
-			m.LookAt(1, 2, 3, 1, 2, 2, 0, 1, 0);
-			double[] lookAt = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 1, 2, 3, 1 };
+			Demo.OpenWindow(64, 64);
+			Gl.glMatrixMode(Gl.GL_MODELVIEW);
+			Gl.glLoadIdentity();
+			Glu.gluLookAt(5, 1, 2, 0, 0, 0, 0, 0, 1);
+			Matrix gl = new Matrix();
+			gl.LoadModelview();
+			m.LookAt(5, 1, 2, 0, 0, 0, 0, 0, 1);
 			for (int i = 0; i < 16; i++)
-				Assert.Equal(lookAt[i], m[i], 9);
+				Assert.Equal(gl[i], m[i], 5);
 		}
 	}
 }

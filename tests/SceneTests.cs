@@ -1,8 +1,10 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using Talnetec.Mesh.Loader;
 using Xunit;
 
@@ -14,7 +16,8 @@ namespace Talnetec.Tests
 
 		/// <summary>
 		/// A new folder holding a green image and scene.xml: one triangle in the x-z plane
-		/// around the target at the origin, seen by Camera01 from -y.
+		/// around the target at the origin, seen by Camera01 from -y. Read with ',' as the decimal
+		/// separator, its first vertex would cover the lower left corner.
 		/// </summary>
 		static string writeScene()
 		{
@@ -23,7 +26,7 @@ namespace Talnetec.Tests
 			File.Copy(Window.Image("scene", Color.Lime, Color.Lime), dir + "green.png");
 			File.WriteAllText(dir + "scene.xml", "<Scene><Materials><Standard name='0'><Bitmap filename='green.png'/></Standard></Materials>"
 				+ "<Geometry><Object3d name='Triangle'><Vertices>"
-				+ "<Vertex id='1' x='-2' y='0' z='-2' nx='0' ny='-1' nz='0'/><Vertex id='2' x='2' y='0' z='-2' nx='0' ny='-1' nz='0'/>"
+				+ "<Vertex id='1' x='-2.0' y='0' z='-2.0' nx='0' ny='-1' nz='0'/><Vertex id='2' x='2' y='0' z='-2' nx='0' ny='-1' nz='0'/>"
 				+ "<Vertex id='3' x='0' y='0' z='2' nx='0' ny='-1' nz='0'/></Vertices>"
 				+ "<TexVertices channel='0'><TexVertex id='1' u='0' v='0' w='0'/><TexVertex id='2' u='1' v='0' w='0'/><TexVertex id='3' u='0.5' v='1' w='0'/></TexVertices>"
 				+ "<Faces><Face><VertIndices><Index id='1'/><Index id='2'/><Index id='3'/></VertIndices>"
@@ -45,7 +48,16 @@ namespace Talnetec.Tests
 		public void XmlSceneIsDrawnThroughItsCameraAndCached()
 		{
 			string dir = writeScene();
-			drawScene(dir, "scene.xml");
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				drawScene(dir, "scene.xml");
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 			Assert.Equal(Green, Window.Pixel(32, 26));
 			Assert.Equal(new byte[] { 0, 0, 0, 255 }, Window.Pixel(4, 4));
 

@@ -91,7 +91,7 @@ namespace Talnetec.Effects {
         "void main()",
         "{",
           "vec4 v = vec4(gl_Vertex);",
-          "v.z = 0.0",
+          "v.z = 0.0;",
           "gl_Position = gl_ModelViewProjectionMatrix * v;",
         "}",
       };
@@ -108,8 +108,8 @@ namespace Talnetec.Effects {
         "}",
       };
 
-      Tao.OpenGl.Gl.glShaderSourceARB(shader, 1, fragsource, null);
-      Tao.OpenGl.Gl.glShaderSourceARB(vertexshad, 1, vertsource, null);
+      Tao.OpenGl.Gl.glShaderSourceARB(shader, fragsource.Length, fragsource, null);
+      Tao.OpenGl.Gl.glShaderSourceARB(vertexshad, vertsource.Length, vertsource, null);
       Tao.OpenGl.Gl.glCompileShaderARB(shader);
       Tao.OpenGl.Gl.glCompileShaderARB(vertexshad);
 
@@ -310,6 +310,7 @@ namespace Talnetec.Effects {
         Gl.glVertex3d(((Vertex) vertices[i3]).x*r, ((Vertex) vertices[i3]).y*r, ((Vertex) vertices[i3]).z*r);
       }
       Gl.glEnd();
+      Gl.glUseProgramObjectARB(0);
       Gl.glPopMatrix();
       // Texture generation is switched off again so that later effects get their explicit texture
       // coordinates back.

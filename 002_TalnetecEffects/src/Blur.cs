@@ -18,7 +18,7 @@ namespace Talnetec.Effects
 
         public Blur()
         {
-            // This holds at most 512 * 512 pixels, so larger textures do not fit.
+            // This holds 512 * 512 pixels; Draw makes it larger for a larger texture.
             this.data = new uint[0x40000];
         }
 
@@ -42,6 +42,8 @@ namespace Talnetec.Effects
 
             Tao.OpenGl.Gl.glGetTexLevelParameteriv(Tao.OpenGl.Gl.GL_TEXTURE_2D, 0, Tao.OpenGl.Gl.GL_TEXTURE_WIDTH, out width);
             Tao.OpenGl.Gl.glGetTexLevelParameteriv(Tao.OpenGl.Gl.GL_TEXTURE_2D, 0, Tao.OpenGl.Gl.GL_TEXTURE_HEIGHT, out height);
+            if (this.data.Length < width * height)
+                this.data = new uint[width * height];
             Tao.OpenGl.Gl.glGetTexImage(Tao.OpenGl.Gl.GL_TEXTURE_2D, 0, Tao.OpenGl.Gl.GL_RGBA, Tao.OpenGl.Gl.GL_UNSIGNED_INT_8_8_8_8, this.data);
 
             short a1 = Convert.ToInt16(((Parser)lengthX.Value).Calculate());

@@ -30,10 +30,10 @@ namespace Talnetec.Effects
 			((Parser)alpha.Value).SetVar(0, (double) timer.Value);						
 				
 			Gl.glDisable(Gl.GL_DEPTH_TEST);
-			// The near and far arguments are reversed, which flips both axes of the projection.
-			Gl.glOrtho(1, -1, 1, -1, 100, -100);
 			Gl.glPushMatrix();
 			Gl.glLoadIdentity();
+			// The near and far arguments are reversed, which flips both axes of the projection.
+			Gl.glOrtho(1, -1, 1, -1, 100, -100);
 
 			texy.Bind();
 

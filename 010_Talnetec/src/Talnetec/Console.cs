@@ -51,7 +51,7 @@ namespace Talnetec
 			{
 				// Rows start at pos so the oldest line comes first; for example, with pos=3 the
 				// top row shows lines[3]. Rows run from y=50 down to y=26.
-				font.Write(0, (int)(50 - i), lines[(i + pos) % ScreenLines]);
+				font.Write(0, (int)(50 - i), lines[(i + pos) % BufferLines]);
 			}
 		}
 

@@ -127,8 +127,8 @@ namespace Talnetec
 				sign = -1;
 				readChar();
 			}
-			// Digits and '.' are collected and handed to double.Parse, which uses the current
-			// culture. An unknown letter collects nothing, and double.Parse("") throws
+			// Digits and '.' are collected and handed to double.Parse, with '.' as the decimal
+			// point in every culture. An unknown letter collects nothing, and double.Parse("") throws
 			// FormatException.
 			while (
 				(Char.IsNumber(look) || look == '.')
@@ -137,7 +137,7 @@ namespace Talnetec
 				number += look;
 				readChar();
 			}
-			myIL.Emit(OpCodes.Ldc_R8, sign * double.Parse(number));
+			myIL.Emit(OpCodes.Ldc_R8, sign * double.Parse(number, System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		private void readNumberInt32()
@@ -316,7 +316,7 @@ namespace Talnetec
 			ModuleBuilder parserModule = parserAssembly.DefineDynamicModule("DynamicParserAssembly");
 			TypeBuilder parserTypeBuilder = parserModule.DefineType("DynamicParserAssembly", TypeAttributes.Public);
 
-			this.field_vars = parserTypeBuilder.DefineField("variables", typeof(Hashtable), FieldAttributes.Private);
+			this.field_vars = parserTypeBuilder.DefineField("variables", typeof(double[]), FieldAttributes.Private);
 			this.field_sample = parserTypeBuilder.DefineField("sample", typeof(Hashtable), FieldAttributes.Public);
 
 			//cannot be static due to the ildelem stuff thats used as a whomper bug because ldarg.0 will not be usefull

@@ -82,9 +82,9 @@ namespace Talnetec
 			Height=height;
 		}
 		public static int LoadStatic(string filename){
-			// The Texture object is dropped here, so its finalizer can later delete the returned
-			// id.
-			int id= (new Texture(filename)).Id;
+			// The global registry keeps the Texture object, so its finalizer cannot delete the
+			// returned id.
+			int id= TextureManager.GetTexture(filename).Id;
 			return id;
 		}
 		public 	 void Bind(){
@@ -125,6 +125,7 @@ namespace Talnetec
 				
 					break;
 				default:
+					Sdl.SDL_FreeSurface(surface);
 					throw new Exception("bits per pixel "+ form.BitsPerPixel+ " not suppooeruto");
 			}
 			
@@ -139,8 +140,6 @@ namespace Talnetec
 			Gl.glTexImage2D(Gl.GL_TEXTURE_2D,0,Mode,s.w, s.h,0,Mode,Gl.GL_UNSIGNED_BYTE, s.pixels);
 			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MIN_FILTER, Gl.GL_LINEAR);
 			Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_LINEAR);
-			// The surface is freed only on success; a throw on an unsupported depth leaves it
-			// allocated.
 			Sdl.SDL_FreeSurface(surface);
 			
 		}

@@ -105,9 +105,8 @@ namespace Talnetec.Math3d{
 		}
 		public void MoveForward(double Distance)
 		{
-			// This subtracts Direction, so a positive distance moves away from the point DoCamera
-			// looks at.
-			Position -= Direction * Distance;
+			// A positive distance moves toward the point DoCamera looks at.
+			Position += Direction * Distance;
 		}
 
 		public void StrafeRight(double Distance)

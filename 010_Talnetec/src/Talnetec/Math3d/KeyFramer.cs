@@ -202,8 +202,8 @@ namespace Talnetec.Math3d
 
 		public double Roll(double k)
 		{
-			// This is scaled by roll.Count, not Count-1. With 4 rolls, k=0.5 gives segment 2 at 0.
-			k *= roll.Count;
+			// Scaled like the position path, so with 5 rolls k=0.6 gives segment 2 at 0.4.
+			k *= roll.Count - 1;
 			int keyframe = (int)k;
 			double inbetween = k - keyframe;
 			return CatmullRomSpline(

@@ -82,8 +82,8 @@ namespace Talnetec.Math3d
 			this[0, 0] = g_x;
 			this[1, 1] = g_y; 
 			this[2, 2] = l;
-			this[3, 2] = -l * near;
-			this[2, 3] = 1;
+			this[2, 3] = -l * near;
+			this[3, 2] = 1;
 		}
 
 		public override string ToString()
@@ -136,25 +136,25 @@ namespace Talnetec.Math3d
 			f *= -1;
 
 			this[0, 0] = sv.X;
-			this[1, 0] = sv.Y;
-			this[2, 0] = sv.Z;
+			this[0, 1] = sv.Y;
+			this[0, 2] = sv.Z;
 			this[3, 0] = 0;
 
-			this[0, 1] = up.X;
+			this[1, 0] = up.X;
 			this[1, 1] = up.Y;
-			this[2, 1] = up.Z;
+			this[1, 2] = up.Z;
 			this[3, 1] = 0;
 
-			this[0, 2] = f.X;
-			this[1, 2] = f.Y;
+			this[2, 0] = f.X;
+			this[2, 1] = f.Y;
 			this[2, 2] = f.Z;
 			this[3, 2] = 0;
 
-			// The eye position is written directly into the translation slots, not transformed by
-			// the axes.
-			this[0, 3] = eyex;
-			this[1, 3] = eyey;
-			this[2, 3] = eyez;
+			// The axes are the rows, so the eye goes into the translation slots rotated by them
+			// and negated: the eye itself lands at the origin.
+			this[0, 3] = -(sv.X * eyex + sv.Y * eyey + sv.Z * eyez);
+			this[1, 3] = -(up.X * eyex + up.Y * eyey + up.Z * eyez);
+			this[2, 3] = -(f.X * eyex + f.Y * eyey + f.Z * eyez);
 			this[3, 3] = 1;
 
 		}

@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Collections.Generic;
 using System.IO.Compression;
+using System.Globalization;
  
 using Tao.OpenGl;
 
@@ -60,9 +61,9 @@ namespace Talnetec.Mesh.Loader
 			{
 				string name = n.Attributes["name"].Value;
 				XmlNode pos = n.SelectSingleNode("Position");
-				double x = double.Parse(pos.Attributes["x"].Value);
-				double y = double.Parse(pos.Attributes["y"].Value);
-				double z =	double.Parse(pos.Attributes["z"].Value);
+				double x = double.Parse(pos.Attributes["x"].Value, CultureInfo.InvariantCulture);
+				double y = double.Parse(pos.Attributes["y"].Value, CultureInfo.InvariantCulture);
+				double z =	double.Parse(pos.Attributes["z"].Value, CultureInfo.InvariantCulture);
 				Talnetec.Math3d.Vertex posv = new 	Talnetec.Math3d.Vertex(x,y,z);
 
 
@@ -71,9 +72,9 @@ namespace Talnetec.Mesh.Loader
 
 				foreach (XmlNode k in  pos.SelectNodes("Anim/Position_XYZ/Key"))
 				{
-					double ix = double.Parse(k.Attributes["x"].Value);
-					double iy = double.Parse(k.Attributes["y"].Value);
-					double iz =	double.Parse(k.Attributes["z"].Value);
+					double ix = double.Parse(k.Attributes["x"].Value, CultureInfo.InvariantCulture);
+					double iy = double.Parse(k.Attributes["y"].Value, CultureInfo.InvariantCulture);
+					double iz =	double.Parse(k.Attributes["z"].Value, CultureInfo.InvariantCulture);
 					Talnetec.Math3d.Vertex v = new Talnetec.Math3d.Vertex(ix,iy,iz);
 					animposition.Add(v);
 
@@ -110,16 +111,16 @@ namespace Talnetec.Mesh.Loader
 				  cam.Path.AddLookat(v);
 
 				XmlNode pos = n.SelectSingleNode("Position");
-				double x = double.Parse(pos.Attributes["x"].Value);
-				double y = double.Parse(pos.Attributes["y"].Value);
-				double z =	double.Parse(pos.Attributes["z"].Value);
+				double x = double.Parse(pos.Attributes["x"].Value, CultureInfo.InvariantCulture);
+				double y = double.Parse(pos.Attributes["y"].Value, CultureInfo.InvariantCulture);
+				double z =	double.Parse(pos.Attributes["z"].Value, CultureInfo.InvariantCulture);
 				cam.Position = new Talnetec.Math3d.Vertex(x,y,z);
 
 				foreach (XmlNode k in  pos.SelectNodes("Anim/Position_XYZ/Key"))
 				{
-					double ix = double.Parse(k.Attributes["x"].Value);
-					double iy = double.Parse(k.Attributes["y"].Value);
-					double iz =	double.Parse(k.Attributes["z"].Value);
+					double ix = double.Parse(k.Attributes["x"].Value, CultureInfo.InvariantCulture);
+					double iy = double.Parse(k.Attributes["y"].Value, CultureInfo.InvariantCulture);
+					double iz =	double.Parse(k.Attributes["z"].Value, CultureInfo.InvariantCulture);
 					Talnetec.Math3d.Vertex v = new Talnetec.Math3d.Vertex(ix,iy,iz);
 					cam.Path.AddPosition(v);
 
@@ -129,7 +130,7 @@ namespace Talnetec.Mesh.Loader
 
 				foreach ( XmlNode k in n.SelectNodes("Roll/Anim/Bezier_XYZ/Key"))
 				{
-					double roll = double.Parse(k.Attributes["v"].Value);
+					double roll = double.Parse(k.Attributes["v"].Value, CultureInfo.InvariantCulture);
 					Console.WriteLine(roll);
 					cam.Path.AddRoll(roll);
 				}
@@ -180,15 +181,15 @@ namespace Talnetec.Mesh.Loader
 				{
 				   int id = int.Parse(node.Attributes["id"].Value);
 				   Talnetec.Math3d.Vertex v = new  Talnetec.Math3d.Vertex();
-				   v.X = double.Parse(node.Attributes["x"].Value);
-				   v.Y = double.Parse(node.Attributes["y"].Value);
-				   v.Z = double.Parse(node.Attributes["z"].Value);
+				   v.X = double.Parse(node.Attributes["x"].Value, CultureInfo.InvariantCulture);
+				   v.Y = double.Parse(node.Attributes["y"].Value, CultureInfo.InvariantCulture);
+				   v.Z = double.Parse(node.Attributes["z"].Value, CultureInfo.InvariantCulture);
 				   mesh.Vertices.Add(v);
 
 				   Talnetec.Math3d.Vertex n = new  Talnetec.Math3d.Vertex();
-				   n.X = double.Parse(node.Attributes["nx"].Value);
-				   n.Y = double.Parse(node.Attributes["ny"].Value);
-				   n.Z = double.Parse(node.Attributes["nz"].Value);				
+				   n.X = double.Parse(node.Attributes["nx"].Value, CultureInfo.InvariantCulture);
+				   n.Y = double.Parse(node.Attributes["ny"].Value, CultureInfo.InvariantCulture);
+				   n.Z = double.Parse(node.Attributes["nz"].Value, CultureInfo.InvariantCulture);				
 				}
 
 				foreach(XmlNode channel in b.SelectNodes("./TexVertices"))
@@ -200,12 +201,12 @@ namespace Talnetec.Mesh.Loader
 					{
 					    int id = int.Parse(node.Attributes["id"].Value);
 					    TextureCoordinate t = new TextureCoordinate();
-					    t.u = double.Parse(node.Attributes["u"].Value);
+					    t.u = double.Parse(node.Attributes["u"].Value, CultureInfo.InvariantCulture);
                         // V is flipped to match OpenGL texture orientation, so a v of 0.25 is
                         // stored as 0.75.
-                        t.v =   1.0 - double.Parse(node.Attributes["v"].Value);
+                        t.v =   1.0 - double.Parse(node.Attributes["v"].Value, CultureInfo.InvariantCulture);
 
-					   double  w = double.Parse(node.Attributes["w"].Value);
+					   double  w = double.Parse(node.Attributes["w"].Value, CultureInfo.InvariantCulture);
 
 
 						mesh.Textures[cid].Add(t);
@@ -300,13 +301,13 @@ namespace Talnetec.Mesh.Loader
 			{
 				// Only a ".gz" extension is decompressed; every other name is read as plain XML.
 				case ".gz":
-					Stream s = new FileStream(DataDir + filename,FileMode.Open);
-					GZipStream gs = new GZipStream(s,CompressionMode.Decompress);
-					xmldoc.Load(gs);
+					using (Stream s = new FileStream(DataDir + filename,FileMode.Open))
+					using (GZipStream gs = new GZipStream(s,CompressionMode.Decompress))
+						xmldoc.Load(gs);
 					break;
 				default:
-      	        	Stream fs = new FileStream(DataDir + filename,FileMode.Open);
-					xmldoc.Load(fs);
+      	        	using (Stream fs = new FileStream(DataDir + filename,FileMode.Open))
+						xmldoc.Load(fs);
 					break;
 
 			}
