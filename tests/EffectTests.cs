@@ -49,7 +49,8 @@ namespace Talnetec.Tests
 			// Kaleido's own ortho must not stay on the matrix that LayerBlur draws with.
 			draw(Window.Texture(Color.Red, Color.Blue), "<Effect type='Kaleido'><Parameter name='texture' value='t'/><Parameter name='Facetten' value='8'/>"
 				+ "<Parameter name='alpha' value='0'/></Effect><Effect type='LayerBlur'><Parameter name='texture' value='t'/></Effect>");
-			Assert.True(Window.Pixel(6, 16)[0] > 200 && Window.Pixel(6, 16)[2] < 50, "red left of the LayerBlur");
+			byte[] left = Window.Pixel(6, 16);
+			Assert.True(left[0] > 200 && left[2] < 50, "red left of the LayerBlur");
 		}
 
 		[Fact]

@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.Globalization;
-using System.Threading;
 using Talnetec.Math3d;
 using Tao.OpenGl;
 using Xunit;
@@ -19,16 +17,7 @@ namespace Talnetec.Tests
 			p.SetVar(2, 4);
 			Assert.Equal((-3 + 7.0) * 4 % 5 - Math.Sin(0.5) / Math.Cos(4) + 0.5 * 2, p.Calculate(), 9);
 
-			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-			try
-			{
-				Assert.Equal(1.5, new Parser("1.5").Calculate());
-			}
-			finally
-			{
-				Thread.CurrentThread.CurrentCulture = culture;
-			}
+			Window.WithCommaDecimals(() => Assert.Equal(1.5, new Parser("1.5").Calculate()));
 		}
 
 		[Fact]

@@ -1,10 +1,8 @@
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Runtime.Serialization.Formatters.Binary;
-using System.Threading;
 using Talnetec.Mesh.Loader;
 using Xunit;
 
@@ -48,16 +46,7 @@ namespace Talnetec.Tests
 		public void XmlSceneIsDrawnThroughItsCameraAndCached()
 		{
 			string dir = writeScene();
-			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-			try
-			{
-				drawScene(dir, "scene.xml");
-			}
-			finally
-			{
-				Thread.CurrentThread.CurrentCulture = culture;
-			}
+			Window.WithCommaDecimals(() => drawScene(dir, "scene.xml"));
 			Assert.Equal(Green, Window.Pixel(32, 26));
 			Assert.Equal(new byte[] { 0, 0, 0, 255 }, Window.Pixel(4, 4));
 

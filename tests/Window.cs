@@ -1,5 +1,7 @@
 using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Tao.OpenGl;
 using Xunit;
 
@@ -49,6 +51,23 @@ namespace Talnetec.Tests
 		public static string Texture(Color left, Color right, bool upperLower = false)
 		{
 			return "<Texture name='t' filename='" + Image("t", left, right, upperLower) + "'/>";
+		}
+
+		/// <summary>
+		/// Runs the action with de-DE as the current culture, where ',' is the decimal separator.
+		/// </summary>
+		public static void WithCommaDecimals(System.Action action)
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		/// <summary>
